@@ -299,4 +299,29 @@ namespace CaldeNix
         public UInt32 dwReserved3 = 0;
         public UInt32 dwReserved4 = 0;		 
     };
+
+
+    /// <summary>
+    /// Magnetic stripe data for PELNOVAN_ReadMagTrackData and PELNOVAN_WriteMagTrackData.
+    /// </summary>
+    public class MAG_TRACK_DATA2
+    {
+        /// <summary>
+        /// Track buffers of 256 bytes each, the size the native struct holds.
+        /// </summary>
+        public byte[] szTrack1 = new byte[256];
+        public byte[] szTrack2 = new byte[256];
+        public byte[] szTrack3 = new byte[256];
+
+        /// <summary>
+        /// Bit 1 for track 1, bit 2 for track 2, bit 4 for track 3.
+        /// </summary>
+        public byte byTrackFlag = 0;
+        public byte byEncodeMode = 0;
+        public byte byCoercivity = 0;
+        public byte byT2BPI = 0;
+        public byte byRawLenT1 = 0;
+        public byte byRawLenT2 = 0;
+        public byte byRawLenT3 = 0;
+    };
 }

@@ -537,7 +537,7 @@ namespace CaldeNix
             Rectangle cloneRect = new Rectangle(0, 0, bmp.Width, bmp.Height);
             // LockBits converts to the requested pixel format when the source format differs, so
             // bmBitsPixel = 8 matches the buffer actually handed over.
-            BitmapData bmpData = bmp.LockBits(cloneRect, ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
+            BitmapData bmpData = bmp.LockBits(cloneRect, ImageLockMode.ReadOnly, PixelFormat.Format8bppIndexed);
             lpBmp.bmType = 0x5250;
             lpBmp.bmWidth = bmpData.Width;
             lpBmp.bmHeight = bmpData.Height;
@@ -659,7 +659,7 @@ namespace CaldeNix
                 // Colour layers are locked as 24 bits per pixel, whose bytes in memory are ordered
                 // B, G, R, which matches the BGR naming of the field. K and O layers are locked as
                 // 8 bits per pixel indexed.
-                FrontBGRBmpData = JobPara.FrontBGR.LockBits(rec1, ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
+                FrontBGRBmpData = JobPara.FrontBGR.LockBits(rec1, ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
                 FrontBGR.bmType = 0x5250;
                 FrontBGR.bmWidth = FrontBGRBmpData.Width;
                 FrontBGR.bmHeight = FrontBGRBmpData.Height;
@@ -681,7 +681,7 @@ namespace CaldeNix
             if (JobPara.FrontK != null)
             {
                 Rectangle rec2 = new Rectangle(0, 0, JobPara.FrontK.Width, JobPara.FrontK.Height);
-                FrontKBmpData = JobPara.FrontK.LockBits(rec2, ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
+                FrontKBmpData = JobPara.FrontK.LockBits(rec2, ImageLockMode.ReadOnly, PixelFormat.Format8bppIndexed);
                 FrontK.bmType = 0x5250;
                 FrontK.bmWidth = FrontKBmpData.Width;
                 FrontK.bmHeight = FrontKBmpData.Height;
@@ -696,7 +696,7 @@ namespace CaldeNix
             if (JobPara.FrontO != null)
             {
                 Rectangle rec3 = new Rectangle(0, 0, JobPara.FrontO.Width, JobPara.FrontO.Height);
-                FrontOBmpData = JobPara.FrontO.LockBits(rec3, ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
+                FrontOBmpData = JobPara.FrontO.LockBits(rec3, ImageLockMode.ReadOnly, PixelFormat.Format8bppIndexed);
                 FrontO.bmType = 0x5250;
                 FrontO.bmWidth = FrontOBmpData.Width;
                 FrontO.bmHeight = FrontOBmpData.Height;
@@ -712,7 +712,7 @@ namespace CaldeNix
             if (JobPara.BackBGR != null)
             {
                 Rectangle rec4 = new Rectangle(0, 0, JobPara.BackBGR.Width, JobPara.BackBGR.Height);
-                BackBGRBmpData = JobPara.BackBGR.LockBits(rec4, ImageLockMode.WriteOnly, PixelFormat.Format24bppRgb);
+                BackBGRBmpData = JobPara.BackBGR.LockBits(rec4, ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
                 BackBGR.bmType = 0x5250;
                 BackBGR.bmWidth = BackBGRBmpData.Width;
                 BackBGR.bmHeight = BackBGRBmpData.Height;
@@ -728,7 +728,7 @@ namespace CaldeNix
             if (JobPara.BackK != null)
             {
                 Rectangle rec5 = new Rectangle(0, 0, JobPara.BackK.Width, JobPara.BackK.Height);
-                BackKBmpData = JobPara.BackK.LockBits(rec5, ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
+                BackKBmpData = JobPara.BackK.LockBits(rec5, ImageLockMode.ReadOnly, PixelFormat.Format8bppIndexed);
                 BackK.bmType = 0x5250;
                 BackK.bmWidth = BackKBmpData.Width;
                 BackK.bmHeight = BackKBmpData.Height;
@@ -744,7 +744,7 @@ namespace CaldeNix
             if (JobPara.BackO != null)
             {
                 Rectangle rec6 = new Rectangle(0, 0, JobPara.BackO.Width, JobPara.BackO.Height);
-                BackOBmpData = JobPara.BackO.LockBits(rec6, ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
+                BackOBmpData = JobPara.BackO.LockBits(rec6, ImageLockMode.ReadOnly, PixelFormat.Format8bppIndexed);
                 BackO.bmType = 0x5250;
                 BackO.bmWidth = BackOBmpData.Width;
                 BackO.bmHeight = BackOBmpData.Height;
