@@ -270,13 +270,19 @@ uint32_t PELNOVAN_ReadMagTrackDataW(const uint16_t *szPrinter, uint32_t dwCOM, M
     return 0;
 }
 
+static int wrong_password(const PRINTER *p, const uint16_t *szPasswd)
+{
+    char passwd[512];
+    narrow(szPasswd, passwd, sizeof passwd);
+    return strcmp(passwd, get(p, "password")) != 0;
+}
+
 uint32_t PELNOVAN_SetPasswordW(const uint16_t *szPrinter, const uint16_t *szCurrentPasswd, const uint16_t *szNewPasswdW)
 {
-    char current[512], next[512];
+    char next[512];
     PRINTER p;
     if (!load(szPrinter, &p)) return NO_PRINTER;
-    narrow(szCurrentPasswd, current, sizeof current);
-    if (strcmp(current, get(&p, "password"))) return 86;
+    if (wrong_password(&p, szCurrentPasswd)) return 86;
     narrow(szNewPasswdW, next, sizeof next);
     set(&p, "password", next);
     save(&p);
@@ -285,11 +291,9 @@ uint32_t PELNOVAN_SetPasswordW(const uint16_t *szPrinter, const uint16_t *szCurr
 
 uint32_t PELNOVAN_SetSecurityModeW(const uint16_t *szPrinter, const uint16_t *szCurrentPasswd, int32_t nSecurityMode)
 {
-    char current[512];
     PRINTER p;
     if (!load(szPrinter, &p)) return NO_PRINTER;
-    narrow(szCurrentPasswd, current, sizeof current);
-    if (strcmp(current, get(&p, "password"))) return 86;
+    if (wrong_password(&p, szCurrentPasswd)) return 86;
     seti(&p, "security", (uint32_t)nSecurityMode);
     save(&p);
     return 0;
