@@ -59,7 +59,7 @@ namespace Tests
         public void PrintOneCardWritesTheCallersLayers()
         {
             Printer("cs-270");
-            Bitmap colour = new Bitmap(5, 2, PixelFormat.Format24bppRgb);
+            Bitmap colour = new Bitmap(5, 2);
             using (Graphics g = Graphics.FromImage(colour))
                 g.Clear(Color.FromArgb(200, 100, 50));
             SELDAZO_CARD_PRINT_PARAMETER job = new SELDAZO_CARD_PRINT_PARAMETER { FrontBGR = colour, FrontK = Gray(5, 2, 7) };
@@ -69,6 +69,7 @@ namespace Tests
             Assert.Equal(Image("P6\n5 2\n255\n", 10, 200, 100, 50), File.ReadAllBytes(Path.Combine(Dir, "cs-270.1.FrontBGR.ppm")));
             Assert.Equal(Image("P5\n5 2\n255\n", 10, 7), File.ReadAllBytes(Path.Combine(Dir, "cs-270.1.FrontK.pgm")));
             Assert.False(File.Exists(Path.Combine(Dir, "cs-270.1.BackBGR.ppm")));
+            Assert.Equal(Color.FromArgb(200, 100, 50).ToArgb(), colour.GetPixel(4, 1).ToArgb());
             Assert.Equal("1", Info("cs-270", PelnovanApi.PELNOVAN_DEVINFO_PRINT_COUNT));
         }
 

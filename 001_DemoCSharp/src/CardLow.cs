@@ -30,13 +30,16 @@ namespace DemoCSharp
 
             if(lRet == 0)
             {
-                // Setting Checked raises CheckedChanged, which writes both settings back to the
-                // printer. With both alerts on, the first write sends sound off until the second
-                // box is checked.
+                // The boxes only show the settings just read, so CheckedChanged, which writes both
+                // settings to the printer, is not handled while they are set.
+                m_chckMssg.CheckedChanged -= m_chckMssg_CheckedChanged;
+                m_chckSound.CheckedChanged -= m_chckSound_CheckedChanged;
                 if (bySenMssg != 0)
                     m_chckMssg.Checked = true;
                 if (bySenSound != 0)
                     m_chckSound.Checked = true;
+                m_chckMssg.CheckedChanged += m_chckMssg_CheckedChanged;
+                m_chckSound.CheckedChanged += m_chckSound_CheckedChanged;
             }
             else if (lRet == 50)
             {
